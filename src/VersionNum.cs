@@ -1,0 +1,18 @@
+using UnityEngine;
+using TMPro;
+
+public class VersionNum : MonoBehaviour
+{
+
+    [SerializeField]
+    TextMeshProUGUI m_versionText;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        // Shows the build's application version and logs it once when the scene starts.
+        string temp = Application.version;
+        m_versionText.text = temp;
+        Debug.Log(temp);
+    }
+}
