@@ -1,4 +1,3 @@
-using AK.Wwise;
 using UnityEngine;
 
 namespace GarnoLia.ThoseWhoCrawl
