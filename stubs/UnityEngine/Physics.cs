@@ -111,6 +111,10 @@ namespace UnityEngine
     public static class Physics
     {
         static readonly HashSet<(int, int)> s_ignored = new HashSet<(int, int)>();
+        /// <summary>
+        /// Unity's default gravity, which every non-kinematic rigidbody uses.
+        /// </summary>
+        static readonly Vector3 s_gravity = new Vector3(0, -9.81f, 0);
 
         /// <summary>
         /// The layer collision matrix of the project's physics settings.
@@ -339,7 +343,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One physics step: forces, drag and motion, push-out from solid colliders with the
+        /// One physics step: forces and gravity, drag and motion, push-out from solid colliders with the
         /// velocity into them cut, then collision and trigger messages.
         /// </summary>
         internal static void Step(float dt)
@@ -351,7 +355,7 @@ namespace UnityEngine
                 own = System.Array.FindAll(own, c => c.gameObject == rb.gameObject && c.Live);
                 if (!rb.isKinematic)
                 {
-                    rb.velocity += rb.m_force / rb.mass * dt;
+                    rb.velocity += (rb.m_force / rb.mass + s_gravity) * dt;
                     rb.velocity *= Mathf.Clamp01(1 - rb.drag * dt);
                     rb.position += rb.velocity * dt;
                     HashSet<Collider> touching = new HashSet<Collider>();

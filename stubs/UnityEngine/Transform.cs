@@ -49,10 +49,19 @@ namespace UnityEngine
         public Vector3 right { get { return rotation * Vector3.right; } }
 
         /// <summary>
-        /// Keeps the world pose. A child taken out of its parent stays in its scene.
+        /// Keeps the world pose; refuses a parent among its own children. A child taken out of its
+        /// parent stays in its scene.
         /// </summary>
         public void SetParent(Transform p)
         {
+            for (Transform t = p; t != null; t = t.m_parent)
+            {
+                if (t == this)
+                {
+                    Debug.LogError($"Cannot parent {name} under its own child {p.name}");
+                    return;
+                }
+            }
             Vector3 pos = position;
             Quaternion rot = rotation;
             int scene = gameObject.SceneIndex;
