@@ -22,7 +22,8 @@ namespace GarnoLia.ThoseWhoCrawl
         [ContextMenu("TeleportPlayer")]
         public void TeleportPlayer()
         {
-            
+            AppManager.Instance.GetPlayer().SetCheckpoint(m_areaToTeleport);
+            AppManager.Instance.GetPlayer().LoadCheckpoint();
         }
     }
 }

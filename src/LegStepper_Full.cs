@@ -107,13 +107,12 @@ namespace GarnoLia.ThoseWhoCrawl
         }
 
         /// <summary>
-        /// The parameter hides the component's own transform, so the transform passed in is the one
-        /// reparented.
+        /// Puts the leg back under its original parent; the root passed in stays where it is.
         /// </summary>
         internal void DeInit(Transform transform)
         {
             Moving = false;
-            if (originalParent != null) transform.SetParent(originalParent);
+            if (originalParent != null) this.transform.SetParent(originalParent);
         }
 
         System.Collections.IEnumerator MoveToPointCoroutine(Vector3 endPoint, Quaternion endRot, float moveTime)
