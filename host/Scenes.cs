@@ -313,10 +313,10 @@ namespace Host
         {
             Box("Plateau", null, new Vector3(0, 0.1f, 16), new Vector3(20, 2.2f, 28));
             Box("Pit", null, new Vector3(0, -0.5f, 0), new Vector3(20, 1, 4));
-            GameObject ending = Obj("Ending", null, new Vector3(0, 1.2f, 5), typeof(Animator));
-            Box("EndingBody", ending.transform, new Vector3(0, 1, 0), new Vector3(2, 2, 1));
-            Add<FXEnding>(ending, "m_OpenDistance", 4f, "m_fxDistance", 3f, "minimumX", -30f, "maximumX", 30f, "minimumY", -40f, "maximumY", 40f,
-                "m_effect", Dat(new Color(1, 1, 1, 0.2f), 0, 0, 0, eFxProfile.ENDING), "m_eye", Obj("Eye", ending.transform, new Vector3(0, 1.5f, -0.6f)).transform);
+            GameObject ending = Obj("Ending", null, new Vector3(0, 1.2f, 6), typeof(Animator));
+            Box("EndingBody", ending.transform, new Vector3(0, 1, -0.5f), new Vector3(2, 2, 1));
+            Add<FXEnding>(ending, "m_OpenDistance", 3f, "m_fxDistance", 1.5f, "minimumX", -30f, "maximumX", 30f, "minimumY", -40f, "maximumY", 40f,
+                "m_effect", Dat(new Color(1, 1, 1, 0.2f), 0, 0, 0, eFxProfile.ENDING), "m_eye", Obj("Eye", ending.transform, new Vector3(0, 1.5f, -1.1f)).transform);
 
             Door door = MakeDoor("CreatureDoor", new Vector3(0, 2.2f, 12), 20, false, false);
             GameObject scare = Obj("Scare", null, new Vector3(-6, 1.5f, 9), typeof(Animator));

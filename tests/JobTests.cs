@@ -14,7 +14,7 @@ namespace Tests
     /// <summary>
     /// One test for each job of JOBS.md, through the host's scenes.
     /// </summary>
-    public class JobTests
+    public class JobTests : GameTest
     {
         [Fact]
         public void Job01_AppManagerKeepsOneInstanceAndLoadsTheGame()
@@ -199,6 +199,206 @@ namespace Tests
             Vector3 before = player.GetPlayerBody().position;
             Engine.Frames(20);
             Assert.True(player.GetPlayerBody().position.y > before.y);
+        }
+
+        [Fact]
+        public void Job12_KnifePressTakesTheSpawnedKnifeAndReticlesFollow()
+        {
+            PlayerManager player = Play.Game();
+            Image left = Play.Get<Image>("LeftReticle");
+            Assert.Equal("Attack", left.sprite.name);
+            Assert.Equal("Grab", Play.Get<Image>("RightReticle").sprite.name);
+            Assert.Equal(Mathf.Lerp(0.1f, 0.5f, 0.78f) * 1920, ((RectTransform)left.transform).anchoredPosition.x, 2);
+            Play.Hold("Knife", 1);
+            Assert.Equal(2, player.GetController().GetKnivesAvailable());
+            Assert.Equal("Grab", left.sprite.name);
+            Play.Place(new Vector3(0, 0.3f, 0), -Vector3.forward);
+            Engine.Frame();
+            Assert.Equal("None", left.sprite.name);
+        }
+
+        [Fact]
+        public void Job13_DeathRespawnsAtTheSavedCheckpoint()
+        {
+            PlayerManager player = Play.Game();
+            Play.Place(new Vector3(3, 0.3f, -4), Vector3.forward);
+            Assert.False(player.RemoveHP(0.6f, DamageType.GENERIC));
+            Assert.True(Play.Posted("Damage_Generic", "Player"));
+            Engine.Frames(255);
+            Assert.False(player.RemoveHP(0.6f, DamageType.GENERIC));
+            Assert.True(player.RemoveHP(0.6f, DamageType.GENERIC));
+            Assert.Equal(new Vector3(0, 1, 0), player.GetPlayerBody().position);
+        }
+
+        [Fact]
+        public void Job14_EffectVolumeAddsItsEffectsAndClearsThemOnLeaving()
+        {
+            Play.Game();
+            Transform effects = Play.Get<Transform>("Effects");
+            Play.Place(new Vector3(6, 0.3f, -5), Vector3.forward);
+            Engine.Frames(25);
+            Assert.Single(effects.Cast<Transform>());
+            Assert.True(Play.Get<Volume>("CaveIn").weight > 0);
+            Play.Place(new Vector3(0, 0.3f, -4), Vector3.forward);
+            Engine.Frames(5);
+            Assert.Single(effects.Cast<Transform>());
+            Assert.Equal(0, effects.Cast<Transform>().Single().GetComponent<ScreenEffect>().GetDat().delay);
+            Engine.Frames(60);
+            Assert.Empty(effects.Cast<Transform>());
+        }
+
+        [Fact]
+        public void Job15_ScreenEffectShowsAfterItsDelayAndGoesAfterItsLength()
+        {
+            PlayerManager player = Play.Game();
+            ScreenEffectDat dat = ScriptableObject.CreateInstance<ScreenEffectDat>();
+            dat.screencolor = Color.red;
+            dat.screenMaterial = new Material();
+            dat.length = 1;
+            dat.delay = 0.5f;
+            dat.screenFX = eFxProfile.WEB;
+            dat.screenFXExit = eFxProfile.WEB;
+            player.AddScreenEffect(dat);
+            Image image = Play.Get<ScreenEffect>().GetComponent<Image>();
+            Assert.Equal(Color.red, image.color);
+            Assert.Equal("Effects", image.transform.parent.name);
+            Engine.Frames(20);
+            Assert.False(image.enabled);
+            Engine.Frames(10);
+            Assert.True(image.enabled);
+            Assert.True(Play.Get<Volume>("Web").weight > 0);
+            Engine.Frames(25);
+            Assert.False(image);
+            float weight = Play.Get<Volume>("Web").weight;
+            Engine.Frame();
+            Assert.True(Play.Get<Volume>("Web").weight < weight);
+        }
+
+        [Fact]
+        public void Job16_LockedDoorOpensBySpendingEveryKnife()
+        {
+            PlayerManager player = Play.Game();
+            Door door = Play.Get<Door>("LockedDoor");
+            Renderer renderer = door.GetComponent<Renderer>();
+            Assert.Equal(8, Play.Frame(renderer, 9));
+            Assert.Equal(7, Play.Frame(Play.Get<Door>("OpenDoor").GetComponent<Renderer>(), 9));
+            door.Open();
+            Assert.True(door.open);
+            Assert.Equal(0, player.GetController().GetKnivesAvailable());
+            Assert.False(Play.Get<BoxCollider>("LockedDoorBlock").enabled);
+            Engine.Frames(25);
+            Assert.Equal(7, Play.Frame(renderer, 9));
+            Assert.Equal("DoorTransparent", renderer.material.name);
+        }
+
+        [Fact]
+        public void Job17_CreatureWandersThenChasesAPlayerInClearSight()
+        {
+            PlayerManager player = Play.Game();
+            player.SetCheckpoint(1);
+            player.LoadCheckpoint();
+            Engine.Frames(2);
+            NavMeshAgent agent = Play.Get<NavMeshAgent>();
+            Assert.Contains(agent.destination, new[] { new Vector3(5, 1.5f, 26), new Vector3(-5, 1.5f, 26), new Vector3(5, 1.5f, 16), new Vector3(-5, 1.5f, 16) });
+            float left = Vector3.Distance(agent.transform.position, agent.destination);
+            Engine.Frames(25);
+            Assert.True(Vector3.Distance(agent.transform.position, agent.destination) < left);
+            Assert.False(Play.Posted("Enemy_Chase"));
+
+            Play.Get<DoorAnimUtil>().OpenDoor(0);
+            Transform body = Play.Get<EnemyAI>().m_body;
+            Play.Place(body.position + new Vector3(0, 0.5f, -2), Vector3.forward);
+            Engine.Frames(2);
+            Assert.True(Play.Posted("Enemy_Chase", "Body"));
+        }
+
+        [Fact]
+        public void Job18_KnifePickupAppearsNearAndSlidesAwayWhenTaken()
+        {
+            PlayerManager player = Play.Game();
+            KnifeSpawn knife = Play.Get<KnifeSpawn>();
+            Assert.True(knife.IsSpawned());
+            knife.TakeKnife();
+            Assert.True(Play.Get<Transform>("KnifeSheath").gameObject.activeSelf);
+            Assert.True(knife.GetComponent<MeshRenderer>().enabled);
+            Vector3 start = knife.transform.position;
+            Engine.Frames(5);
+            Assert.True(knife.transform.position.z > start.z);
+            Engine.Frames(10);
+            Assert.False(knife.GetComponent<MeshRenderer>().enabled);
+            Assert.Equal(start, knife.transform.position);
+            Play.Place(new Vector3(0, 0.3f, -6), Vector3.forward);
+            Engine.Frames(2);
+            player.GetController().RemoveAllKnives();
+            Play.Place(new Vector3(0, 0.3f, 0), Vector3.forward);
+            Engine.Frames(2);
+            Assert.False(knife.IsSpawned());
+        }
+
+        [Fact]
+        public void Job19_ScareHidesItsPropShakesAndOpensTheDoor()
+        {
+            PlayerManager player = Play.Game();
+            player.SetCheckpoint(1);
+            player.LoadCheckpoint();
+            Engine.Frames(2);
+            Transform prop = Play.Get<Transform>("ScareProp");
+            Play.Place(new Vector3(-6, 1.5f, 8), Vector3.forward);
+            Engine.Frames(2);
+            Assert.False(prop.gameObject.activeSelf);
+            Assert.Single(Play.Get<Transform>("Effects").Cast<Transform>());
+            Engine.Frames(30);
+            Assert.NotEqual(new Vector3(0, 0.5f, 0), player.GetController().playerCamera.transform.localPosition);
+            Engine.Frames(25);
+            Assert.True(Play.Get<Door>("CreatureDoor").open);
+            Assert.True(Play.Posted("Web", "CreatureDoor"));
+        }
+
+        [Fact]
+        public void Job20_BugRunsItsWaypointsOnceThePlayerIsNearThenGoes()
+        {
+            Play.Game();
+            BugMover bug = Play.Get<BugMover>();
+            Assert.NotEqual(new Vector3(2, 0.05f, 1), bug.transform.position);
+            Renderer renderer = bug.GetComponent<Renderer>();
+            int frame = Play.Frame(renderer, 4);
+            Engine.Frames(5);
+            Assert.NotEqual(frame, Play.Frame(renderer, 4));
+            Engine.Frames(60);
+            Assert.False(bug);
+        }
+
+        [Fact]
+        public void Job21_ArmCastsForANewHoldWhenItsCasterNearsTheOld()
+        {
+            PlayerManager player = Play.Game();
+            player.SetCheckpoint(1);
+            player.LoadCheckpoint();
+            Engine.Frames(2);
+            IKArm arm = Play.Get<IKArm>();
+            Transform target = arm.GetComponent<LimbIK>().solver.target;
+            Assert.Same(arm.transform, target.parent);
+            arm.transform.position = new Vector3(0, 0.8f, -0.5f);
+            Engine.Frame();
+            Assert.True(Play.Posted("GrabGoo", "Arm"));
+            Vector3 before = target.position;
+            Engine.Frame();
+            Assert.True(target.position.y < before.y);
+        }
+
+        [Fact]
+        public void Job22_VersionDepthAndTheDebugTeleport()
+        {
+            Play.Menu();
+            Engine.Frame();
+            Assert.Equal(Application.version, Play.Get<TextMeshProUGUI>("VersionText").text);
+            PlayerManager player = Play.Game();
+            Assert.Equal(DepthTextureMode.Depth, Play.Get<Camera>().depthTextureMode);
+            Play.Get<GameTool>().TeleportPlayer();
+            Engine.Frames(2);
+            Assert.Equal(new[] { 3, 5 }, Engine.LoadedScenes);
+            Assert.Equal(1, PlayerPrefs.GetInt("CHECKPOINT"));
+            Assert.True(Vector3.Distance(new Vector3(0, 1.8f, 3.5f), player.GetPlayerBody().position) < 0.1f);
         }
     }
 }

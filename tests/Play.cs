@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using GarnoLia.ThoseWhoCrawl;
 using Host;
@@ -9,6 +10,17 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>
+    /// Fails a test whose run made the game's scripts throw.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        public void Dispose()
+        {
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
     /// <summary>
     /// Starts the host's scenes and drives them as a player would.
     /// </summary>
