@@ -214,7 +214,7 @@ namespace UnityEngine
                 string[] parts = line.Split('\t');
                 if (parts.Length == 3)
                 {
-                    s_values[parts[0]] = parts[1] == "int" ? int.Parse(parts[2], CultureInfo.InvariantCulture) : float.Parse(parts[2], CultureInfo.InvariantCulture);
+                    s_values[parts[0]] = parts[1] == "int" ? (object)int.Parse(parts[2], CultureInfo.InvariantCulture) : float.Parse(parts[2], CultureInfo.InvariantCulture);
                 }
             }
         }
