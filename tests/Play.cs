@@ -56,9 +56,9 @@ namespace Tests
             return AkSoundEngine.Events.Any(e => e.eventName == eventName && (objectName == null || e.objectName == objectName));
         }
 
-        public static int Count(string eventName)
+        public static int Count(string eventName, string objectName = null)
         {
-            return AkSoundEngine.Events.Count(e => e.eventName == eventName);
+            return AkSoundEngine.Events.Count(e => e.eventName == eventName && (objectName == null || e.objectName == objectName));
         }
 
         public static void Hold(string button, int frames)
