@@ -250,7 +250,7 @@ namespace Tests
             Assert.True(Play.Posted("Encounter", "Encounter"));
             Engine.Frames(100);
             Assert.Empty(Engine.Find("FXEncounter"));
-            Assert.Empty(Engine.Find("Transform").Where(t => t.name == "EncounterFace"));
+            Assert.DoesNotContain(Engine.Find("Transform"), t => t.name == "EncounterFace");
         }
 
         [Fact]
@@ -346,7 +346,7 @@ namespace Tests
             tool.gameObject.SetActive(true);
             Engine.Frame();
             Assert.Empty(Engine.Find("GameTool"));
-            Assert.Empty(Engine.Find("Transform").Where(t => t.name == "ToolChild"));
+            Assert.DoesNotContain(Engine.Find("Transform"), t => t.name == "ToolChild");
         }
     }
 

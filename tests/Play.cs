@@ -26,12 +26,14 @@ namespace Tests
     /// </summary>
     static class Play
     {
+
         /// <summary>
         /// A fresh run at the menu; kept saved values are read again as by a new run.
         /// </summary>
         public static void Menu(bool keepSaved = false)
         {
             Engine.Reset(keepSaved);
+            UnityEngine.Random.InitState(1);
             Scenes.Start();
         }
 
