@@ -294,10 +294,7 @@ namespace Tests
         [Fact]
         public void Job17_CreatureWandersThenChasesAPlayerInClearSight()
         {
-            PlayerManager player = Play.Game();
-            player.SetCheckpoint(1);
-            player.LoadCheckpoint();
-            Engine.Frames(2);
+            PlayerManager player = Play.Section1();
             NavMeshAgent agent = Play.Get<NavMeshAgent>();
             Assert.Contains(agent.destination, new[] { new Vector3(5, 1.5f, 26), new Vector3(-5, 1.5f, 26), new Vector3(5, 1.5f, 16), new Vector3(-5, 1.5f, 16) });
             float left = Vector3.Distance(agent.transform.position, agent.destination);
@@ -338,10 +335,7 @@ namespace Tests
         [Fact]
         public void Job19_ScareHidesItsPropShakesAndOpensTheDoor()
         {
-            PlayerManager player = Play.Game();
-            player.SetCheckpoint(1);
-            player.LoadCheckpoint();
-            Engine.Frames(2);
+            PlayerManager player = Play.Section1();
             Transform prop = Play.Get<Transform>("ScareProp");
             Play.Place(new Vector3(-6, 1.5f, 8), Vector3.forward);
             Engine.Frames(2);
@@ -371,10 +365,7 @@ namespace Tests
         [Fact]
         public void Job21_ArmCastsForANewHoldWhenItsCasterNearsTheOld()
         {
-            PlayerManager player = Play.Game();
-            player.SetCheckpoint(1);
-            player.LoadCheckpoint();
-            Engine.Frames(2);
+            PlayerManager player = Play.Section1();
             IKArm arm = Play.Get<IKArm>();
             Transform target = arm.GetComponent<LimbIK>().solver.target;
             Assert.Same(arm.transform, target.parent);

@@ -14,15 +14,6 @@ namespace Tests
     /// </summary>
     public class LevelTests : GameTest
     {
-        static PlayerManager Section1()
-        {
-            PlayerManager player = Play.Game();
-            player.SetCheckpoint(1);
-            player.LoadCheckpoint();
-            Engine.Frames(2);
-            return player;
-        }
-
         [Fact]
         public void LockedDoorHoldsWithoutKnivesAndResetRestoresIt()
         {
@@ -90,7 +81,7 @@ namespace Tests
         [Fact]
         public void CreatureThumpsAClosedDoorInTheWayThenGivesUp()
         {
-            Section1();
+            Play.Section1();
             // A chase at speed 0 keeps the creature on its side of the door.
             Engine.Set(Play.Get<EnemyAI>(), "m_agroSpeed", 0f);
             Engine.Set(Play.Get<EnemyAI>(), "m_agroSuperSpeed", 0f);
@@ -113,7 +104,7 @@ namespace Tests
         [Fact]
         public void HitCreatureFleesToTheFarthestPointAwayAndRespawnsIdle()
         {
-            Section1();
+            Play.Section1();
             EnemyAI enemy = Play.Get<EnemyAI>();
             NavMeshAgent agent = Play.Get<NavMeshAgent>();
             agent.transform.position = new Vector3(0, 1.5f, 20);
@@ -130,7 +121,7 @@ namespace Tests
         [Fact]
         public void BiteIsHalvedByTheViewTestAndPushes()
         {
-            PlayerManager player = Section1();
+            PlayerManager player = Play.Section1();
             EnemyAI enemy = Play.Get<EnemyAI>();
             Engine.Set(enemy, "m_damage", 1f);
             Vector3 checkpoint = new Vector3(0, 1.8f, 3.5f);
@@ -155,7 +146,7 @@ namespace Tests
         [Fact]
         public void LegsStepOnAnArcDriftHomeWithoutGroundAndGoBackUnderTheBody()
         {
-            Section1();
+            Play.Section1();
             EnemyAI enemy = Play.Get<EnemyAI>();
             LegStepper_Full leg = Play.Get<LegStepper_Full>("Leg0");
             Transform root = enemy.m_body.parent;
@@ -223,7 +214,7 @@ namespace Tests
         [Fact]
         public void DeathResetsTheLevelAndRespawnsAtTheCheckpoint()
         {
-            PlayerManager player = Section1();
+            PlayerManager player = Play.Section1();
             Play.Place(new Vector3(-6, 1.5f, 8), Vector3.forward);
             Engine.Frames(60);
             Play.Place(new Vector3(-8, 1.5f, 6), Vector3.forward);
@@ -243,7 +234,7 @@ namespace Tests
         [Fact]
         public void EncounterShowsItsRootThenBothGo()
         {
-            Section1();
+            Play.Section1();
             Play.Place(new Vector3(6, 1.5f, 8), Vector3.forward);
             Engine.Frames(2);
             Assert.True(Play.Get<Transform>("EncounterFace").gameObject.activeSelf);
@@ -256,7 +247,7 @@ namespace Tests
         [Fact]
         public void EndingOpensNearThenAddsItsEffectNearerAndItsEyeFollowsWithinClamps()
         {
-            Section1();
+            Play.Section1();
             Play.Place(new Vector3(0, 1.5f, 4.2f), Vector3.forward);
             Engine.Frames(20);
             Assert.Equal(0, Play.Get<Volume>("Ending").weight);
@@ -272,7 +263,7 @@ namespace Tests
         [Fact]
         public void WebsBreakOnContactOrOnAKnifeAndFade()
         {
-            PlayerManager player = Section1();
+            PlayerManager player = Play.Section1();
             Renderer web = Play.Get<FXWeb>().GetComponent<Renderer>();
             Play.Place(new Vector3(-4, 1.5f, 3.5f), Vector3.forward);
             Engine.Frames(2);
@@ -311,7 +302,7 @@ namespace Tests
         [Fact]
         public void FingersAimTheirStubsFlickerTheLampAndSwitchTargets()
         {
-            PlayerManager player = Section1();
+            PlayerManager player = Play.Section1();
             HandStepperManager fingers = Play.Get<HandStepperManager>();
             Transform stub = Play.Get<Transform>("Stub1");
             Vector3 aim = stub.rotation * Quaternion.Euler(0, -90, 0) * Vector3.forward;

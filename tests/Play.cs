@@ -48,6 +48,18 @@ namespace Tests
             return AppManager.Instance.GetPlayer();
         }
 
+        /// <summary>
+        /// The game at checkpoint 1, with section 1 streamed in.
+        /// </summary>
+        public static PlayerManager Section1()
+        {
+            PlayerManager player = Game();
+            player.SetCheckpoint(1);
+            player.LoadCheckpoint();
+            Engine.Frames(2);
+            return player;
+        }
+
         public static T Get<T>(string name = null) where T : Component
         {
             return (T)Engine.Find(typeof(T).Name).First(c => name == null || c.name == name);

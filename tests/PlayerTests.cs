@@ -123,11 +123,8 @@ namespace Tests
         [Fact]
         public void StabbingTheCreatureTwiceUsesUpAKnife()
         {
-            PlayerManager player = Play.Game();
+            PlayerManager player = Play.Section1();
             player.GetController().AddKnife();
-            player.SetCheckpoint(1);
-            player.LoadCheckpoint();
-            Engine.Frames(2);
             player.SetReticleOffset(1);
             // A creature that does not think stands still to be stabbed.
             Engine.Set(Play.Get<EnemyAI>(), "m_preformAI", false);
