@@ -31,8 +31,8 @@ namespace TMPro
 
         int m_value;
 
-        public List<OptionData> options { get; set; } = new List<OptionData>();
-        public int value { get { return m_value; } set { SetValueWithoutNotify(value); } }
+        public List<OptionData> options { get; } = new List<OptionData>();
+        public int value { get { return m_value; } }
 
         public void ClearOptions()
         {

@@ -5,7 +5,7 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public virtual Material material { get; set; }
+        public Material material { get; set; }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 

@@ -186,8 +186,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_transform.GetComponent<T>(); }
         public T GetComponentInParent<T>() { return m_transform.GetComponentInParent<T>(); }
-        public T GetComponentInChildren<T>() { return m_transform.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_transform.GetComponentsInChildren<T>(includeInactive); }
     }
 
     public class Component : Object

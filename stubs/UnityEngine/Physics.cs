@@ -2,6 +2,7 @@
 // line and sphere casts against them, and rigidbodies that the physics step moves by their forces,
 // pushes out of solid colliders and reports collisions and trigger overlaps for.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -73,7 +74,6 @@ namespace UnityEngine
     public sealed class Collision
     {
         public Collider collider { get; }
-        public GameObject gameObject { get { return collider.gameObject; } }
 
         internal Collision(Collider collider)
         {
@@ -119,18 +119,10 @@ namespace UnityEngine
         /// <summary>
         /// The layer collision matrix of the project's physics settings.
         /// </summary>
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore)
-            {
-                s_ignored.Add((layer1, layer2));
-                s_ignored.Add((layer2, layer1));
-            }
-            else
-            {
-                s_ignored.Remove((layer1, layer2));
-                s_ignored.Remove((layer2, layer1));
-            }
+            s_ignored.Add((layer1, layer2));
+            s_ignored.Add((layer2, layer1));
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -351,8 +343,7 @@ namespace UnityEngine
             List<Collider> colliders = Engine.Components<Collider>();
             foreach (Rigidbody rb in Engine.Components<Rigidbody>())
             {
-                Collider[] own = rb.gameObject.GetComponentsInChildren<Collider>();
-                own = System.Array.FindAll(own, c => c.gameObject == rb.gameObject && c.Live);
+                Collider[] own = rb.gameObject.m_components.OfType<Collider>().Where(c => c.Live).ToArray();
                 if (!rb.isKinematic)
                 {
                     rb.velocity += (rb.m_force / rb.mass + s_gravity) * dt;

@@ -87,8 +87,6 @@ namespace UnityEngine
         public int width;
         public int height;
         public int refreshRate;
-
-        public override string ToString() { return $"{width} x {height} @ {refreshRate}Hz"; }
     }
 
     /// <summary>
