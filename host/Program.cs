@@ -93,7 +93,15 @@ namespace Host
             {
                 args[i] = arg == null ? ps[i].DefaultValue : Parse(arg, ps[i].ParameterType);
             }
-            method.Invoke(found[0], args);
+            try
+            {
+                method.Invoke(found[0], args);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As in Unity, an exception is logged and the game goes on.
+                Debug.LogError(e.InnerException);
+            }
         }
 
         static object Parse(string s, Type type)

@@ -15,7 +15,7 @@ namespace Host
 {
     public static class Scenes
     {
-        public const int Default = 0, IgnoreRaycast = 2, Water = 4, NoGrab = 6, Player = 8, DoorLayer = 9, FX = 10;
+        const int Default = 0, IgnoreRaycast = 2, Water = 4, NoGrab = 6, Player = 8, DoorLayer = 9, FX = 10;
         /// <summary>
         /// Hands grab Default, NoGrab and NoGrabNoKnife (the script refuses the last two); knives
         /// stab the same; pickups and cut webs are FX; doors are Door; the creature sees Default
