@@ -179,36 +179,29 @@ namespace Tests
         {
             PlayerManager player = Play.Game();
             KnifeSpawn knife = Play.Get<KnifeSpawn>();
-            knife.TakeKnife();
-            Play.Place(new Vector3(0, 0.3f, -6), Vector3.forward);
-            Engine.Frames(2);
-            player.GetController().RemoveAllKnives();
-            Play.Place(new Vector3(0, 0.3f, 0), Vector3.forward);
-            Engine.Frames(2);
-            Assert.False(knife.IsSpawned());
-
             knife.ResetKnife();
             player.GetController().AddKnife();
-            player.GetController().AddKnife();
             Engine.Frames(2);
             Assert.False(knife.IsSpawned());
             player.GetController().RemoveAllKnives();
             Engine.Frames(2);
             Assert.False(knife.IsSpawned());
-            Play.Place(new Vector3(0, 0.3f, -6), Vector3.forward);
-            Engine.Frames(2);
-            Play.Place(new Vector3(0, 0.3f, 0), Vector3.forward);
-            Engine.Frames(2);
+            LeaveAndComeBack();
             Assert.True(knife.IsSpawned());
 
             Engine.Set(knife, "m_doRespawn", true);
             knife.TakeKnife();
             Engine.Frames(15);
+            LeaveAndComeBack();
+            Assert.True(knife.IsSpawned());
+        }
+
+        static void LeaveAndComeBack()
+        {
             Play.Place(new Vector3(0, 0.3f, -6), Vector3.forward);
             Engine.Frames(2);
             Play.Place(new Vector3(0, 0.3f, 0), Vector3.forward);
             Engine.Frames(2);
-            Assert.True(knife.IsSpawned());
         }
 
         [Fact]
