@@ -26,7 +26,8 @@ namespace Host
         }
 
         /// <summary>
-        /// Carries out one command: wait, press, release, axis, mouse, call or status.
+        /// Carries out one command: wait, press, release, axis, mouse, focus, apppause, call or
+        /// status.
         /// </summary>
         public static void Run(string line)
         {
@@ -55,6 +56,12 @@ namespace Host
                     break;
                 case "mouse":
                     Input.SetMouse(Number(words[1]), Number(words[2]));
+                    break;
+                case "focus":
+                    Engine.SetApplicationFocus(bool.Parse(words[1]));
+                    break;
+                case "apppause":
+                    Engine.SetApplicationPause(bool.Parse(words[1]));
                     break;
                 case "call":
                     Call(words[1], words.Length > 2 ? string.Join(" ", words, 2, words.Length - 2) : null);

@@ -212,10 +212,12 @@ namespace Host
             Add<ScreenEffect>(prefab, "m_image", prefab.GetComponent<Image>());
             GameObject lamp = Obj("Lamp", null, Vector3.zero, typeof(Animator));
             GameObject bar = Ui("KnifeBar", ui);
+            GameObject lastPipe = Obj("Pipe2", null, new Vector3(0, 1.2f, 28));
+            lastPipe.SetActive(false);
             ((RectTransform)bar.transform).sizeDelta = new Vector2(750, 20);
             Set(manager,
                 "EvntGrabGoo", "GrabGoo", "EvntGrabRock", "GrabRock",
-                "loadingPipes", new[] { Obj("Pipe0", null, new Vector3(0, 0, 2)), Obj("Pipe1", null, new Vector3(0, 1.2f, 12)), Obj("Pipe2", null, new Vector3(0, 1.2f, 28)) },
+                "loadingPipes", new[] { Obj("Pipe0", null, new Vector3(0, 0, 2)), Obj("Pipe1", null, new Vector3(0, 1.2f, 12)), lastPipe },
                 "checkPoints", new[] { Obj("Checkpoint0", null, new Vector3(0, 1, 0)).transform, Obj("Checkpoint1", null, new Vector3(0, 1.8f, 3.5f)).transform },
                 "m_hurtColor", new Color(1, 0, 0, 0.5f),
                 "m_uiAnim", ui.GetComponent<Animator>(),
@@ -245,7 +247,12 @@ namespace Host
             PauseScreen screen = Add<PauseScreen>(pause, "m_baseOptions", Ui("PauseBase", pause.transform), "m_options", pauseOptions, "m_playerController", controller);
             OptionsPanel(pauseOptions.transform, "m_pauseMenu", screen, false);
 
-            // The debug tool is kept inactive, so that it stays for its context menu.
+            // A sound that rides on the camera, from where the camera starts.
+            Add<EnviroSounder>(Obj("Whispers", null, new Vector3(0, 1.5f, 0)), "m_listener", cam.transform, "m_event", "Amb_Whisper", "m_dist", 0f, "m_minTime", 6f, "m_maxTime", 12f);
+
+            // A debug tool left active removes itself and its child on load.
+            Obj("DebugToolChild", Obj("DebugTool", null, Vector3.zero, typeof(GameTool)).transform, Vector3.zero);
+            // This one is kept inactive, so that it stays for its context menu.
             GameObject tool = Obj("GameTool", null, Vector3.zero);
             tool.SetActive(false);
             Add<GameTool>(tool, "m_areaToTeleport", 1);
@@ -297,11 +304,12 @@ namespace Host
                 Mesh(rock);
                 Add<RockRandomizer>(rock, "m_frames", Frames(4));
             }
-            GameObject bug = Obj("Bug", null, new Vector3(2, 0.05f, 1));
+            GameObject bug = Obj("Bug", null, new Vector3(-2, 0.05f, -5));
             Mesh(bug);
             Add<BugAnimator>(bug, "m_speed", 0.1f, "m_frames", Frames(4));
-            Add<BugMover>(bug, "waypoints", new[] { new Vector3(3, 0.05f, 1.5f), new Vector3(5, 0.05f, 1.5f) }, "m_triggerDistance", 3f, "m_moveSpeed", 2f);
+            Add<BugMover>(bug, "waypoints", new[] { new Vector3(-2, 0.05f, -7), new Vector3(-4, 0.05f, -7) }, "m_triggerDistance", 3f, "m_moveSpeed", 2f);
             Add<EnviroSounder>(Obj("Drips", null, Vector3.zero), "m_listener", Obj("DripCenter", null, new Vector3(0, 2, -4)).transform, "m_event", "Amb_Drip", "m_dist", 3f, "m_minTime", 4f, "m_maxTime", 8f);
+            Fingers();
             Add<LoadTrigger>(Box("ToSection1", null, new Vector3(0, 1.6f, 2.4f), new Vector3(20, 1.2f, 1.6f), IgnoreRaycast, true).gameObject, "subLevelIndex", 1);
         }
 
@@ -313,10 +321,12 @@ namespace Host
         {
             Box("Plateau", null, new Vector3(0, 0.1f, 16), new Vector3(20, 2.2f, 28));
             Box("Pit", null, new Vector3(0, -0.5f, 0), new Vector3(20, 1, 4));
+            // The ending faces the way the player comes, along -z.
             GameObject ending = Obj("Ending", null, new Vector3(0, 1.2f, 6), typeof(Animator));
-            Box("EndingBody", ending.transform, new Vector3(0, 1, -0.5f), new Vector3(2, 2, 1));
+            ending.transform.rotation = Quaternion.Euler(0, 180, 0);
+            Box("EndingBody", ending.transform, new Vector3(0, 1, 0.5f), new Vector3(2, 2, 1));
             Add<FXEnding>(ending, "m_OpenDistance", 3f, "m_fxDistance", 1.5f, "minimumX", -30f, "maximumX", 30f, "minimumY", -40f, "maximumY", 40f,
-                "m_effect", Dat(new Color(1, 1, 1, 0.2f), 0, 0, 0, eFxProfile.ENDING), "m_eye", Obj("Eye", ending.transform, new Vector3(0, 1.5f, -1.1f)).transform);
+                "m_effect", Dat(new Color(1, 1, 1, 0.2f), 0, 0, 0, eFxProfile.ENDING), "m_eye", Obj("Eye", ending.transform, new Vector3(0, 1.5f, 1.1f)).transform);
 
             Door door = MakeDoor("CreatureDoor", new Vector3(0, 2.2f, 12), 20, false, false);
             GameObject scare = Obj("Scare", null, new Vector3(-6, 1.5f, 9), typeof(Animator));
@@ -341,19 +351,13 @@ namespace Host
             Add<DeathCollider>(Obj("Spikes", null, new Vector3(8, 1.2f, 6)), "m_distance", 1f);
             Box("Pool", null, new Vector3(-6, 1.5f, 18), new Vector3(3, 1, 3), Water, true, "Water");
 
-            GameObject arm = Obj("Arm", null, new Vector3(-3, 3, 8), typeof(LimbIK));
-            GameObject caster = Obj("ArmCaster", arm.transform, new Vector3(0, -0.5f, 0.5f));
-            caster.transform.localRotation = Quaternion.Euler(90, 0, 0);
-            Add<IKArm>(arm, "m_limbIk", arm.GetComponent<LimbIK>(), "m_castMask", 1, "m_body", arm.transform, "m_caster", caster.transform,
-                "m_StepLengthOffset", 0.5f, "m_Speed", 2f, "m_HandOffset", 0.05f);
-            Fingers();
             Creature();
             Add<LoadTrigger>(Box("ToOutro", null, new Vector3(0, 2.2f, 29), new Vector3(20, 2, 1.5f), IgnoreRaycast, true).gameObject, "outro", true);
         }
 
         static void Fingers()
         {
-            GameObject hand = Obj("Fingers", null, new Vector3(2, 1.5f, 8));
+            GameObject hand = Obj("Fingers", null, new Vector3(-7, 1.5f, -0.5f));
             Transform root = Obj("FingerRoot", hand.transform, Vector3.zero).transform;
             Transform[] stubs = new Transform[2], fingers = new Transform[2], targets = new Transform[2], world = new Transform[2];
             LimbIK[] iks = new LimbIK[2];
@@ -362,7 +366,7 @@ namespace Host
                 stubs[i] = Obj("Stub" + i, root, new Vector3(i * 0.3f, 0, 0)).transform;
                 fingers[i] = Obj("Finger" + i, root, new Vector3(i * 0.3f, 0.3f, 0.2f)).transform;
                 targets[i] = Obj("Target" + i, root, new Vector3(i * 0.3f, 0.5f, 0.4f)).transform;
-                world[i] = Obj("WorldTarget" + i, null, new Vector3(2 + i * 0.3f, 1.2f, 8.6f)).transform;
+                world[i] = Obj("WorldTarget" + i, null, new Vector3(-7 + i * 0.3f, 1.2f, 0.1f)).transform;
                 iks[i] = Obj("FingerIK" + i, root, Vector3.zero, typeof(LimbIK)).GetComponent<LimbIK>();
             }
             Add<HandStepperManager>(hand, "m_root", root, "m_stubFingers", stubs, "m_fingers", fingers, "m_fingerTargets", targets, "m_fingerWorldTargets", world, "m_fingerIk", iks);
@@ -376,10 +380,17 @@ namespace Host
         {
             GameObject creature = Obj("Creature", null, new Vector3(5, 1.5f, 20));
             Transform root = Obj("Root", creature.transform, Vector3.zero).transform;
-            GameObject body = Obj("Body", root, Vector3.zero, typeof(Animator), typeof(BoxCollider));
+            GameObject body = Obj("Body", root, new Vector3(0, -0.209f, 0), typeof(Animator), typeof(BoxCollider));
             body.layer = NoGrab;
             body.GetComponent<BoxCollider>().size = new Vector3(0.8f, 0.5f, 0.8f);
             NavMeshAgent agent = Obj("Agent", root, Vector3.zero, typeof(NavMeshAgent)).GetComponent<NavMeshAgent>();
+            // The arm rides on the body; its caster looks ahead and down to the ground, so that a new
+            // hold lies a little beyond the step length and the caster nears it as the body walks.
+            GameObject arm = Obj("Arm", body.transform, new Vector3(0, 0.4f, -0.6f), typeof(LimbIK));
+            GameObject caster = Obj("ArmCaster", arm.transform, new Vector3(0, -0.24f, 0.3f));
+            caster.transform.localRotation = Quaternion.Euler(22.6f, 0, 0);
+            Add<IKArm>(arm, "m_limbIk", arm.GetComponent<LimbIK>(), "m_castMask", 1, "m_body", body.transform, "m_caster", caster.transform,
+                "m_StepLengthOffset", 0.5f, "m_Speed", 2f, "m_HandOffset", 0.05f);
             for (int i = 0; i < 4; i++)
             {
                 Vector3 corner = new Vector3(i % 2 == 0 ? -0.5f : 0.5f, 0, i < 2 ? 0.5f : -0.5f);
@@ -391,7 +402,7 @@ namespace Host
             Add<EnemyAI>(creature, "m_root", root, "m_body", body.transform, "m_agent", agent, "m_animator", body.GetComponent<Animator>(),
                 "m_chaseDat", Dat(new Color(1, 0, 0, 0.2f), 3, 0, 0.3f), "m_worldMask", WorldMask,
                 "m_fleePos", new[] { new Vector3(5, 1.5f, 26), new Vector3(-5, 1.5f, 26), new Vector3(5, 1.5f, 16), new Vector3(-5, 1.5f, 16) },
-                "m_superAgroDist", 3f, "m_attackDist", 1f, "m_hitDist", 10f, "m_rotSpeed", 90f);
+                "m_superAgroDist", 3f, "m_agroSpeed", 1.5f, "m_agroSuperSpeed", 3f, "m_attackDist", 1f, "m_hitDist", 10f, "m_rotSpeed", 720f);
         }
     }
 }

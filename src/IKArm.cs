@@ -27,6 +27,7 @@ namespace GarnoLia.ThoseWhoCrawl
             m_ikTarget.parent = transform;
             m_ikTarget.position = transform.position;
             m_limbIk.solver.target = m_ikTarget;
+            ReTarget();
         }
 
         void Update()

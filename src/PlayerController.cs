@@ -156,7 +156,7 @@ namespace GarnoLia.ThoseWhoCrawl
             m_lHand.transform.position = toPos;
             m_rHand.transform.position = toPos;
             m_midpoint = toPos;
-
+            fallingfor = 0;
         }
         private void Update()
         {

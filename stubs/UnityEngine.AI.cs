@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.AI (navigation), plain: the whole level is walkable, paths are straight
-// lines, and an agent walks its object straight toward its destination at its speed.
+// lines, and an agent walks its object straight toward its destination at its speed, stopping at
+// the collider of an enabled obstacle as at the edge of the hole it would carve.
 namespace UnityEngine.AI
 {
     public struct NavMeshHit
@@ -56,6 +57,16 @@ namespace UnityEngine.AI
                 return;
             }
             Vector3 next = Vector3.MoveTowards(transform.position, destination, speed * dt);
+            foreach (NavMeshObstacle obstacle in Engine.Components<NavMeshObstacle>())
+            {
+                // A thin gap keeps the agent outside the shape it stops at.
+                Collider shape = obstacle.GetComponent<Collider>();
+                float step = Vector3.Distance(transform.position, next);
+                if (obstacle.enabled && shape != null && Physics.Intersect(shape, transform.position, to.normalized, 0, out float t, out _, out _) && t >= 0 && t < step + 0.001f)
+                {
+                    next = transform.position + to.normalized * System.Math.Max(0, t - 0.001f);
+                }
+            }
             velocity = (next - transform.position) / dt;
             transform.position = next;
             Vector3 flat = new Vector3(to.x, 0, to.z);

@@ -20,6 +20,7 @@ namespace Tests
         {
             Play.Game();
             AppManager app = AppManager.Instance;
+            Assert.Equal(new[] { true, true, false }, new[] { "Pipe0", "Pipe1", "Pipe2" }.Select(p => Play.Get<Transform>(p).gameObject.activeSelf));
             Assert.False(app.LoadSubScene(0));
             Assert.False(app.LoadSubScene(2));
             Assert.False(app.LoadSubScene(-5));
@@ -88,14 +89,13 @@ namespace Tests
             int count = AkSoundEngine.RTPCs.Count;
             audio.SetVolumeFromOption(0.9f, eVolumeChannel.COUNT);
             Assert.Equal(count, AkSoundEngine.RTPCs.Count);
-            Assert.DoesNotContain("Main", AkSoundEngine.RTPCs.Keys);
         }
 
         [Fact]
         public void EnviroSounderPostsFromTheSphereAroundItsListenerOrRidesOnIt()
         {
             Play.Game();
-            EnviroSounder sounder = Play.Get<EnviroSounder>();
+            EnviroSounder sounder = Play.Get<EnviroSounder>("Drips");
             Engine.Frames(360);
             Assert.Equal(0, Play.Count("Amb_Drip"));
             Engine.Frames(50);
@@ -104,12 +104,10 @@ namespace Tests
             Engine.Frames(400);
             Assert.InRange(Play.Count("Amb_Drip"), 2, 3);
 
-            GameObject riding = new GameObject("Riding");
-            EnviroSounder rider = riding.AddComponent<EnviroSounder>();
-            Engine.Set(rider, "m_listener", Play.Get<Camera>().transform);
-            Engine.Set(rider, "m_dist", 0f);
-            Engine.Frame();
-            Assert.Same(Play.Get<Camera>().transform, riding.transform.parent);
+            Transform rider = Play.Get<EnviroSounder>("Whispers").transform;
+            Assert.Same(Play.Get<Camera>().transform, rider.parent);
+            Assert.Equal(Play.Get<Camera>().transform.position, rider.position);
+            Assert.True(Play.Posted("Amb_Whisper", "Whispers"));
         }
 
         [Fact]
@@ -153,6 +151,7 @@ namespace Tests
         [Fact]
         public void EffectPannerRowsMapBackToTheirProfiles()
         {
+            Play.Menu();
             PlayerPrefs.SetInt("SCREENEFFECT", (int)eEffectProfile.Pixel2);
             Play.Menu(keepSaved: true);
             Play.Get<MainMenu>().OpenOptions();

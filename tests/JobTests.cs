@@ -307,6 +307,10 @@ namespace Tests
             Play.Place(body.position + new Vector3(0, 0.5f, -2), Vector3.forward);
             Engine.Frames(2);
             Assert.True(Play.Posted("Enemy_Chase", "Body"));
+            Assert.Equal(3f, agent.speed);
+            Play.Place(body.position + new Vector3(0, 0.5f, -2), -Vector3.forward);
+            Engine.Frame();
+            Assert.Equal(1.5f, agent.speed);
         }
 
         [Fact]
@@ -353,28 +357,31 @@ namespace Tests
         {
             Play.Game();
             BugMover bug = Play.Get<BugMover>();
-            Assert.NotEqual(new Vector3(2, 0.05f, 1), bug.transform.position);
             Renderer renderer = bug.GetComponent<Renderer>();
             int frame = Play.Frame(renderer, 4);
             Engine.Frames(5);
             Assert.NotEqual(frame, Play.Frame(renderer, 4));
-            Engine.Frames(60);
+            Assert.Equal(new Vector3(-2, 0.05f, -5), bug.transform.position);
+            Play.Place(new Vector3(-1, 0.3f, -4), Vector3.forward);
+            Engine.Frames(5);
+            Assert.NotEqual(new Vector3(-2, 0.05f, -5), bug.transform.position);
+            Engine.Frames(110);
             Assert.False(bug);
         }
 
         [Fact]
-        public void Job21_ArmCastsForANewHoldWhenItsCasterNearsTheOld()
+        public void Job21_ArmTakesAHoldAtStartAndANewOneAsTheCreatureWalks()
         {
-            PlayerManager player = Play.Section1();
+            Play.Section1();
             IKArm arm = Play.Get<IKArm>();
             Transform target = arm.GetComponent<LimbIK>().solver.target;
             Assert.Same(arm.transform, target.parent);
-            arm.transform.position = new Vector3(0, 0.8f, -0.5f);
-            Engine.Frame();
-            Assert.True(Play.Posted("GrabGoo", "Arm"));
-            Vector3 before = target.position;
-            Engine.Frame();
-            Assert.True(target.position.y < before.y);
+            int grabs = Play.Count("GrabGoo", "Arm");
+            Assert.Equal(1, grabs);
+            Engine.Frames(50);
+            Assert.InRange(Play.Count("GrabGoo", "Arm") - grabs, 2, 10);
+            Assert.Equal(1.25f, target.position.y, 2);
+            Assert.True(Vector3.Distance(Play.Get<Transform>("ArmCaster").position, target.position) < 1);
         }
 
         [Fact]

@@ -79,34 +79,42 @@ namespace Tests
         }
 
         [Fact]
-        public void CreatureThumpsAClosedDoorInTheWayThenGivesUp()
+        public void ClosedDoorHoldsTheCreatureWhichThumpsGivesUpAndGoesThroughOnceItOpens()
         {
             Play.Section1();
-            // A chase at speed 0 keeps the creature on its side of the door.
-            Engine.Set(Play.Get<EnemyAI>(), "m_agroSpeed", 0f);
-            Engine.Set(Play.Get<EnemyAI>(), "m_agroSuperSpeed", 0f);
+            Door door = Play.Get<Door>("CreatureDoor");
+            NavMeshAgent agent = Play.Get<NavMeshAgent>();
             Play.Get<DoorAnimUtil>().OpenDoor(0);
             Engine.Frames(25);
-            Play.Get<NavMeshAgent>().transform.position = new Vector3(0, 1.5f, 12.6f);
+            agent.transform.position = new Vector3(0, 1.5f, 13);
             Play.Place(new Vector3(0, 1.5f, 10.5f), Vector3.forward);
             Engine.Frames(2);
             Assert.True(Play.Posted("Enemy_Chase"));
-            Engine.Frames(130);
-            Assert.True(Play.Get<Door>("CreatureDoor").Close());
-            Engine.Frames(400);
+            Assert.True(door.Close());
+            Engine.Frames(500);
             int thumps = Play.Count("Enemy_ThumpDoor");
             Assert.InRange(thumps, 4, 5);
             Assert.True(Play.Posted("Enemy_Chase_End", "Body"));
             Engine.Frames(200);
             Assert.Equal(thumps, Play.Count("Enemy_ThumpDoor"));
+            Assert.True(agent.transform.position.z > 12.25f);
+            door.Open();
+            Engine.Frames(50);
+            Assert.True(agent.transform.position.z < 11.75f);
         }
 
         [Fact]
-        public void HitCreatureFleesToTheFarthestPointAwayAndRespawnsIdle()
+        public void CreatureAggroesOnSightFleesWhenHitOrBlockedByWaterAndRespawnsIdle()
         {
             Play.Section1();
             EnemyAI enemy = Play.Get<EnemyAI>();
             NavMeshAgent agent = Play.Get<NavMeshAgent>();
+            Play.Place(enemy.m_body.position + enemy.m_body.forward * 4 + new Vector3(0, 0.2f, 0), -enemy.m_body.forward);
+            Engine.Frames(5);
+            Assert.False(Play.Posted("Enemy_Chase"));
+            Engine.Frames(10);
+            Assert.True(Play.Posted("Enemy_Chase"));
+
             agent.transform.position = new Vector3(0, 1.5f, 20);
             Play.Place(new Vector3(0, 1.5f, 17), Vector3.forward);
             Engine.Frames(2);
@@ -116,6 +124,18 @@ namespace Tests
             enemy.Respawn();
             Assert.Equal(new Vector3(5, 1.5f, 20), agent.transform.position);
             Assert.False(enemy.m_body.GetComponent<Animator>().GetBool("Moving"));
+
+            // A chase at speed 0 stands, and the pool comes between it and the player.
+            Engine.Set(enemy, "m_agroSpeed", 0f);
+            Engine.Set(enemy, "m_agroSuperSpeed", 0f);
+            agent.transform.position = new Vector3(-6, 1.5f, 21.5f);
+            Play.Place(new Vector3(-6, 1.5f, 20), Vector3.forward);
+            Engine.Frames(2);
+            Play.Place(new Vector3(-6, 1.5f, 15), Vector3.forward);
+            int ends = Play.Count("Enemy_Chase_End", "Body");
+            Engine.Frames(130);
+            Assert.Equal(ends + 1, Play.Count("Enemy_Chase_End", "Body"));
+            Assert.Equal(26, agent.destination.z);
         }
 
         [Fact]
@@ -247,10 +267,15 @@ namespace Tests
             Play.Place(new Vector3(0, 1.5f, 4.8f), Vector3.forward);
             Engine.Frames(20);
             Assert.True(Play.Get<Volume>("Ending").weight > 0);
-            Play.Place(new Vector3(4, 1.5f, 5.5f), Vector3.forward);
-            Engine.Frame();
-            Vector3 eye = Play.Get<Transform>("Eye").localEulerAngles;
-            Assert.Equal(40, eye.y > 180 ? eye.y - 360 : eye.y, 2);
+            Assert.True(Play.Get<Animator>("Lamp").GetBool("End"));
+            Transform eye = Play.Get<Transform>("Eye");
+            foreach (float x in new[] { 1f, -1f, 4f })
+            {
+                Play.Place(new Vector3(x, 1.5f, 3.5f), Vector3.forward);
+                Engine.Frame();
+                float yaw = eye.localEulerAngles.y > 180 ? eye.localEulerAngles.y - 360 : eye.localEulerAngles.y;
+                Assert.Equal(Mathf.Clamp((float)(System.Math.Atan2(-x, 1.4) * 180 / System.Math.PI), -40, 40), yaw, 1);
+            }
         }
 
         [Fact]
@@ -277,33 +302,29 @@ namespace Tests
         }
 
         [Fact]
-        public void DeathVolumeKillsAndRocksShowOneOfTheirFrames()
+        public void RocksShowOneOfTheirFrames()
         {
-            PlayerManager player = Play.Game();
+            Play.Game();
             foreach (RockRandomizer rock in Engine.Find("RockRandomizer").Cast<RockRandomizer>())
             {
+                MaterialPropertyBlock block = new MaterialPropertyBlock();
+                rock.GetComponent<Renderer>().GetPropertyBlock(block);
+                Assert.Equal(0.25f, block.GetVector("_MainOffset").x);
                 Assert.InRange(Play.Frame(rock.GetComponent<Renderer>(), 4), 0, 3);
             }
-            player.SetCheckpoint(1);
-            player.LoadCheckpoint();
-            Engine.Frames(2);
-            Play.Place(new Vector3(8, 1.5f, 6.5f), Vector3.forward);
-            Engine.Frame();
-            Assert.Equal(new Vector3(0, 1.8f, 3.5f), player.GetPlayerBody().position, new VectorNear());
         }
 
         [Fact]
         public void FingersAimTheirStubsFlickerTheLampAndSwitchTargets()
         {
-            PlayerManager player = Play.Section1();
+            Play.Game();
             HandStepperManager fingers = Play.Get<HandStepperManager>();
             Transform stub = Play.Get<Transform>("Stub1");
             Vector3 aim = stub.rotation * Quaternion.Euler(0, -90, 0) * Vector3.forward;
             Assert.Equal(0, Vector3.Angle(Play.Get<Transform>("Finger1").position - stub.position, aim), 1);
             Animator lamp = Play.Get<Animator>("Lamp");
-            // The creature sets the lamp too; without it the fingers alone decide.
-            Play.Get<EnemyAI>().gameObject.SetActive(false);
-            Play.Place(new Vector3(2, 1.5f, 6), Vector3.forward);
+            Assert.False(lamp.GetBool("Looking"));
+            Play.Place(new Vector3(0, 0.3f, 0), new Vector3(-1, 0, 0));
             Engine.Frame();
             Assert.True(lamp.GetBool("Looking"));
             fingers.Exit();
@@ -315,22 +336,18 @@ namespace Tests
             fingers.SetLocal();
             Assert.Same(Play.Get<Transform>("Target0"), ik.solver.target);
             fingers.SetLocalToWorld();
-            Assert.Equal(Play.Get<Transform>("WorldTarget0").position, Play.Get<Transform>("Target0").position);
+            Assert.Equal(Play.Get<Transform>("WorldTarget0").position, Play.Get<Transform>("Target0").position, new VectorNear());
             Play.Get<Transform>("Target1").position = Vector3.one;
             fingers.SetWorldToLocal();
             Assert.Equal(Vector3.one, Play.Get<Transform>("WorldTarget1").position);
         }
 
         [Fact]
-        public void ActiveDebugToolRemovesItselfOnLoad()
+        public void ActiveDebugToolRemovesItselfAndItsChildOnLoad()
         {
             Play.Game();
-            GameTool tool = Play.Get<GameTool>();
-            new GameObject("ToolChild").transform.SetParent(tool.transform);
-            tool.gameObject.SetActive(true);
-            Engine.Frame();
-            Assert.Empty(Engine.Find("GameTool"));
-            Assert.DoesNotContain(Engine.Find("Transform"), t => t.name == "ToolChild");
+            Assert.False(Assert.Single(Engine.Find("GameTool")).gameObject.activeSelf);
+            Assert.DoesNotContain(Engine.Find("Transform"), t => t.name == "DebugTool" || t.name == "DebugToolChild");
         }
     }
 

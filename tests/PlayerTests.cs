@@ -100,7 +100,12 @@ namespace Tests
             PlayerManager player = Play.Game();
             PlayerController controller = player.GetController();
             Play.Place(new Vector3(3, 0.3f, 1), Vector3.forward);
+            Transform wall = Play.Get<BoxCollider>("Wall").transform;
+            wall.gameObject.layer = LayerMask.NameToLayer("NoGrabNoKnife");
             Input.Press("Knife");
+            Play.Hold("RHand", 30);
+            Assert.Equal((false, 1f), (Play.Posted("StabHard"), controller.GetKniveDurability()));
+            wall.gameObject.layer = 0;
             Input.Press("RHand");
             Engine.Frames(30);
             Assert.True(Play.Posted("StabHard", "RHand"));
@@ -174,13 +179,15 @@ namespace Tests
         }
 
         [Fact]
-        public void BelowTheKillPlaneThePlayerDies()
+        public void AFallBelowTheKillPlaneDiesOnceAndRespawnsAtTheCheckpoint()
         {
-            Play.Game();
-            Play.Place(new Vector3(30, -13, 0), Vector3.forward);
-            Engine.Frame();
-            Assert.True(Play.Posted("Damage_Fall"));
-            Assert.Equal(new Vector3(0, 1, 0), Body);
+            Play.Section1();
+            int resets = Play.Count("MH_Mus_End");
+            Play.Place(new Vector3(12, 1.5f, 8), Vector3.forward);
+            Engine.Frames(400);
+            Assert.Equal(1, Play.Count("Damage_Fall"));
+            Assert.Equal(resets + 1, Play.Count("MH_Mus_End"));
+            Assert.True(Vector3.Distance(new Vector3(0, 1.5f, 3.5f), Body) < 0.1f);
         }
 
         [Fact]

@@ -190,7 +190,7 @@ namespace UnityEngine
         /// Sweeps a sphere of the radius (a ray at 0) from o along d; t below 0 means it starts
         /// inside.
         /// </summary>
-        static bool Intersect(Collider c, Vector3 o, Vector3 d, float radius, out float t, out Vector3 normal, out Vector3 point)
+        internal static bool Intersect(Collider c, Vector3 o, Vector3 d, float radius, out float t, out Vector3 normal, out Vector3 point)
         {
             normal = point = Vector3.zero;
             t = 0;

@@ -124,7 +124,10 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { m_bools[name] = value; }
-        public bool GetBool(string name) { return m_bools.TryGetValue(name, out bool v) && v; }
+        /// <summary>
+        /// A trigger reads as a bool too, true while it is set.
+        /// </summary>
+        public bool GetBool(string name) { return m_bools.TryGetValue(name, out bool v) && v || m_triggers.Contains(name); }
         public void ResetTrigger(string name) { m_triggers.Remove(name); }
 
         public void SetTrigger(string name)
