@@ -109,6 +109,7 @@ namespace Tests
             Play.Section1();
             EnemyAI enemy = Play.Get<EnemyAI>();
             NavMeshAgent agent = Play.Get<NavMeshAgent>();
+            Engine.Frames(15);
             Play.Place(enemy.m_body.position + enemy.m_body.forward * 4 + new Vector3(0, 0.2f, 0), -enemy.m_body.forward);
             Engine.Frames(5);
             Assert.False(Play.Posted("Enemy_Chase"));
