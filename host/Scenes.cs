@@ -212,9 +212,9 @@ namespace Host
             Add<ScreenEffect>(prefab, "m_image", prefab.GetComponent<Image>());
             GameObject lamp = Obj("Lamp", null, Vector3.zero, typeof(Animator));
             GameObject bar = Ui("KnifeBar", ui);
+            ((RectTransform)bar.transform).sizeDelta = new Vector2(750, 20);
             GameObject lastPipe = Obj("Pipe2", null, new Vector3(0, 1.2f, 28));
             lastPipe.SetActive(false);
-            ((RectTransform)bar.transform).sizeDelta = new Vector2(750, 20);
             Set(manager,
                 "EvntGrabGoo", "GrabGoo", "EvntGrabRock", "GrabRock",
                 "loadingPipes", new[] { Obj("Pipe0", null, new Vector3(0, 0, 2)), Obj("Pipe1", null, new Vector3(0, 1.2f, 12)), lastPipe },
@@ -373,8 +373,8 @@ namespace Host
         }
 
         /// <summary>
-        /// The creature: Root stays put, the agent walks and the body follows it; the legs start
-        /// under the body with their home and caster anchors.
+        /// The creature: Root stays put, the agent walks and the body follows it 0.209 below, where
+        /// EnemyAI keeps it; the legs start under the body with their home and caster anchors.
         /// </summary>
         static void Creature()
         {
@@ -384,8 +384,9 @@ namespace Host
             body.layer = NoGrab;
             body.GetComponent<BoxCollider>().size = new Vector3(0.8f, 0.5f, 0.8f);
             NavMeshAgent agent = Obj("Agent", root, Vector3.zero, typeof(NavMeshAgent)).GetComponent<NavMeshAgent>();
-            // The arm rides on the body; its caster looks ahead and down to the ground, so that a new
-            // hold lies a little beyond the step length and the caster nears it as the body walks.
+            // The arm rides on the body, behind its middle; its caster looks ahead and down to the
+            // ground, so that a new hold lies a little beyond the step length and the caster nears
+            // it as the body walks or turns (the body faces its way within a quarter second).
             GameObject arm = Obj("Arm", body.transform, new Vector3(0, 0.4f, -0.6f), typeof(LimbIK));
             GameObject caster = Obj("ArmCaster", arm.transform, new Vector3(0, -0.24f, 0.3f));
             caster.transform.localRotation = Quaternion.Euler(22.6f, 0, 0);

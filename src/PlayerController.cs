@@ -157,6 +157,7 @@ namespace GarnoLia.ThoseWhoCrawl
             m_rHand.transform.position = toPos;
             m_midpoint = toPos;
             fallingfor = 0;
+
         }
         private void Update()
         {

@@ -59,11 +59,11 @@ namespace UnityEngine.AI
             Vector3 next = Vector3.MoveTowards(transform.position, destination, speed * dt);
             foreach (NavMeshObstacle obstacle in Engine.Components<NavMeshObstacle>())
             {
-                // A thin gap keeps the agent outside the shape it stops at.
                 Collider shape = obstacle.GetComponent<Collider>();
-                float step = Vector3.Distance(transform.position, next);
-                if (obstacle.enabled && shape != null && Physics.Intersect(shape, transform.position, to.normalized, 0, out float t, out _, out _) && t >= 0 && t < step + 0.001f)
+                if (obstacle.enabled && shape != null && Physics.Intersect(shape, transform.position, to.normalized, 0, out float t, out _, out _)
+                    && t >= 0 && t < Vector3.Distance(transform.position, next) + 0.001f)
                 {
+                    // It stops a thin gap short of the shape, so that it stays outside.
                     next = transform.position + to.normalized * System.Math.Max(0, t - 0.001f);
                 }
             }
