@@ -20,14 +20,15 @@ namespace Tests
         {
             Play.Game();
             AppManager app = AppManager.Instance;
-            Assert.Equal(new[] { true, true, false }, new[] { "Pipe0", "Pipe1", "Pipe2" }.Select(p => Play.Get<Transform>(p).gameObject.activeSelf));
+            bool[] Pipes() => new[] { "Pipe0", "Pipe1", "Pipe2" }.Select(p => Play.Get<Transform>(p).gameObject.activeSelf).ToArray();
+            Assert.Equal(new[] { true, true, false }, Pipes());
             Assert.False(app.LoadSubScene(0));
             Assert.False(app.LoadSubScene(2));
             Assert.False(app.LoadSubScene(-5));
             Assert.True(app.LoadSubScene(1));
             Engine.Frame();
             Assert.Equal(new[] { 3, 5 }, Engine.LoadedScenes);
-            Assert.Equal(new[] { false, true, true }, new[] { "Pipe0", "Pipe1", "Pipe2" }.Select(p => Play.Get<Transform>(p).gameObject.activeSelf));
+            Assert.Equal(new[] { false, true, true }, Pipes());
         }
 
         [Fact]
