@@ -183,7 +183,9 @@ namespace GarnoLia.ThoseWhoCrawl
         {
             SceneManager.LoadScene(3);
             // Starts streaming the first level section; the player is looked up half a second
-            // later, after the scenes have had time to appear.
+            // later, after the scenes have had time to appear. The game scene's load drops any
+            // section still loaded from an earlier game.
+            m_loadedSubIndex = -1;
             LoadSubScene(0);
 
             StartCoroutine(UpdatePlayer());

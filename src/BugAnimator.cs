@@ -49,20 +49,19 @@ namespace GarnoLia.ThoseWhoCrawl
         }
 
         /// <summary>
-        /// Wraps to frame 0 on reaching the last entry, but the offset written is always taken from
-        /// the index passed in.
+        /// Wraps to frame 0 past the last entry.
         /// </summary>
         private void SetFrame(int index)
         {
             m_lastFrame = Time.time;
             m_currentFrame = index;
-            if (m_currentFrame >= m_frames.Length - 1)
+            if (m_currentFrame >= m_frames.Length)
             {
                 m_currentFrame = 0;
             }
 
             // A property block changes only this renderer, leaving the shared material untouched.
-            m_materialBlock.SetVector("_MainOffset", m_frames[index]);
+            m_materialBlock.SetVector("_MainOffset", m_frames[m_currentFrame]);
             m_renderer.SetPropertyBlock(m_materialBlock);
         }
 

@@ -141,12 +141,14 @@ namespace GarnoLia.ThoseWhoCrawl
 
         /// <summary>
         /// Restores the starting lock and open state; a closed door needs force because one-use
-        /// doors would otherwise refuse to close.
+        /// doors would otherwise refuse to close. A door still turning is first put at rest in
+        /// the state it was turning to, so that Open or Close can act on it.
         /// </summary>
         public void Reset()
         {
             GetComponent<Collider>().enabled = true;
             m_locked = defaultLocked;
+            SetFrame(open ? 7 : 4);
             open = defaultOpen;
             if (open)
             {

@@ -160,8 +160,7 @@ namespace GarnoLia.ThoseWhoCrawl
             if (Vector3.Dot(toPlayer, m_player.GetController().playerCamera.transform.forward) < 0 && !Physics.Linecast(m_body.position, m_player.GetPlayerBody().position, m_worldMask))
             {
                 // if player cannot see head
-                if (agroed)
-                    m_player.SetLampFlicker(true); // flicker lamp
+                m_player.SetLampFlicker(agroed); // flicker lamp
             }
             else
             {
@@ -496,9 +495,9 @@ namespace GarnoLia.ThoseWhoCrawl
             {
                 float dmg = m_damage;
                 Vector3 toPlayer = m_player.GetPlayerBody().position - m_body.position;
-                // A positive dot means the player is facing the enemy, so damage is halved. With
+                // A negative dot means the player is facing the enemy, so damage is halved. With
                 // m_damage 0.3 a faced bite deals 0.15.
-                if (Vector3.Dot(toPlayer, m_player.GetController().playerCamera.transform.forward) > 0)
+                if (Vector3.Dot(toPlayer, m_player.GetController().playerCamera.transform.forward) < 0)
                 {
                     dmg *= 0.5f;
                 }

@@ -17,7 +17,7 @@ namespace GarnoLia.ThoseWhoCrawl
         [SerializeField] private Transform m_caster;
         private Vector3 m_target = Vector3.zero;
         private Vector3 m_targetNorm = Vector3.zero;
-        bool stepped = false;
+        bool stepped = true;
 
         void Start()
         {
@@ -34,7 +34,8 @@ namespace GarnoLia.ThoseWhoCrawl
         {
             float dist = Vector3.Distance(m_caster.position, m_target);
             // While stepped is false, a new cast happens once the caster gets within the step
-            // length of the hold point. Each successful cast sets stepped back to false. Step
+            // length of the hold point. It is true until the first hold, so the arm casts again
+            // while it has none. Each successful cast sets stepped back to false. Step
             // length scales with localScale.x: with offset 1 and scale 2, the threshold is 2
             // units.
             if (!stepped)

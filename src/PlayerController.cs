@@ -101,9 +101,9 @@ namespace GarnoLia.ThoseWhoCrawl
             float speed = m_moveSpeed;
             if (m_manager.GetUnderWater()) speed = m_moveSpeedUnderwater;
 
-            // With both hands held the pull goes to their midpoint; the force grows with distance,
-            // e.g. a target 2 m away at speed 1 gives force 2, like a spring.
-            if (m_rhandDown && m_lhandDown || m_yankDir != Vector3.zero)
+            // With both hands held the pull goes to their midpoint, with one to that hand; the force
+            // grows with distance, e.g. a target 2 m away at speed 1 gives force 2, like a spring.
+            if (m_rhandDown && m_lhandDown || m_yankDir != Vector3.zero && m_rhandDown == m_lhandDown)
             {
                 m_gravityCurr = m_gravityGrabbed;
                 Vector3 dir = m_yankDir + m_midpoint - playerBody.transform.position;
@@ -141,7 +141,7 @@ namespace GarnoLia.ThoseWhoCrawl
             playerBody.position = toPos;
             playerCamera.transform.rotation = rot;
             rotY = playerCamera.transform.eulerAngles.y;
-            rotX = playerCamera.transform.eulerAngles.x;
+            rotX = Mathf.DeltaAngle(0, playerCamera.transform.eulerAngles.x);
 
             m_rHand.SetOut(false);
             m_rHand.SetKnifeMode(false);

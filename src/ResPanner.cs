@@ -30,8 +30,8 @@ namespace GarnoLia.ThoseWhoCrawl
             List<TMP_Dropdown.OptionData> options = new();
 
             int count = 0;
-            // Fallback selection when the saved resolution is not listed; it is later mirrored by
-            // count - 1 - index.
+            // Fallback selection when the saved resolution is not listed: the last entry, which is
+            // the top row once the list is reversed.
             int index = Screen.resolutions.Length - 1;
 
             foreach (Resolution res in Screen.resolutions)
@@ -63,7 +63,7 @@ namespace GarnoLia.ThoseWhoCrawl
             m_dropDown.AddOptions(options);
             // The list was reversed, so index i becomes count - 1 - i; with 5 sizes, index 1 shows
             // as entry 3.
-            m_dropDown.SetValueWithoutNotify(count - 1 - index);
+            m_dropDown.SetValueWithoutNotify(Mathf.Max(0, count - 1 - index));
         }
 
         public void OnValueChanged(int index)

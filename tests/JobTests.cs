@@ -33,6 +33,12 @@ namespace Tests
             Assert.Equal(0.25f, first.GetPlayer().GetReticleOffset());
             Engine.Frames(30);
             Assert.Equal(Mathf.Lerp(0.1f, 0.5f, 0.78f), first.GetPlayer().GetReticleOffset(), 4);
+
+            first.LoadMenu();
+            Engine.Frames(2);
+            first.LoadGame();
+            Engine.Frames(2);
+            Assert.Equal(new[] { 3, 4 }, Engine.LoadedScenes);
         }
 
         [Fact]

@@ -31,6 +31,14 @@ namespace Tests
             Assert.False(door.open);
             Assert.Equal(8, Play.Frame(door.GetComponent<Renderer>(), 9));
             Assert.True(Play.Get<BoxCollider>("LockedDoorBlock").enabled);
+
+            door.Open(true);
+            Engine.Frames(2);
+            door.Reset();
+            Engine.Frames(25);
+            Assert.False(door.open);
+            Assert.Equal(8, Play.Frame(door.GetComponent<Renderer>(), 9));
+            Assert.True(Play.Get<BoxCollider>("LockedDoorBlock").enabled && door.GetComponent<NavMeshObstacle>().enabled);
         }
 
         [Fact]
@@ -155,10 +163,10 @@ namespace Tests
                 {
                     Engine.Frame();
                 }
-                Assert.Equal(look.z > 0, Vector3.Distance(checkpoint, player.GetPlayerBody().position) < 0.1f);
+                Assert.Equal(look.z < 0, Vector3.Distance(checkpoint, player.GetPlayerBody().position) < 0.1f);
                 float z = player.GetPlayerBody().position.z;
                 Engine.Frames(10);
-                Assert.True(look.z > 0 || player.GetPlayerBody().position.z < z - 0.2f);
+                Assert.True(look.z < 0 || player.GetPlayerBody().position.z < z - 0.2f);
                 Play.Place(new Vector3(0, 1.5f, 8), Vector3.forward);
                 Engine.Frames(260);
             }

@@ -27,6 +27,11 @@ namespace Tests
             Input.SetAxis("LookY", -1);
             Engine.Frames(100);
             Assert.Equal(80, Camera.eulerAngles.x, 2);
+
+            Input.SetAxis("LookY", 0);
+            Play.Place(Body, new Vector3(0, 0.2f, 1));
+            Engine.Frame();
+            Assert.Equal(360 - 11.31f, Camera.eulerAngles.x, 1);
         }
 
         [Fact]
