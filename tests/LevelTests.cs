@@ -24,21 +24,17 @@ namespace Tests
             Engine.Frame();
             Assert.False(door.open);
             Assert.Equal(8, Play.Frame(door.GetComponent<Renderer>(), 9));
-            door.Open(true);
-            Engine.Frames(25);
-            door.Reset();
-            Engine.Frames(25);
-            Assert.False(door.open);
-            Assert.Equal(8, Play.Frame(door.GetComponent<Renderer>(), 9));
-            Assert.True(Play.Get<BoxCollider>("LockedDoorBlock").enabled);
-
-            door.Open(true);
-            Engine.Frames(2);
-            door.Reset();
-            Engine.Frames(25);
-            Assert.False(door.open);
-            Assert.Equal(8, Play.Frame(door.GetComponent<Renderer>(), 9));
-            Assert.True(Play.Get<BoxCollider>("LockedDoorBlock").enabled && door.GetComponent<NavMeshObstacle>().enabled);
+            // Reset once the door is fully open, and once while it is still opening.
+            foreach (int opening in new[] { 25, 2 })
+            {
+                door.Open(true);
+                Engine.Frames(opening);
+                door.Reset();
+                Engine.Frames(25);
+                Assert.False(door.open);
+                Assert.Equal(8, Play.Frame(door.GetComponent<Renderer>(), 9));
+                Assert.True(Play.Get<BoxCollider>("LockedDoorBlock").enabled && door.GetComponent<NavMeshObstacle>().enabled);
+            }
         }
 
         [Fact]
