@@ -474,11 +474,11 @@ namespace GarnoLia.ThoseWhoCrawl
 
             // FindObjectsOfType scans the whole scene, so each death costs more as the scene
             // grows.
-            foreach (var effect in FindObjectsOfType<EnemyAI>()) { effect.Respawn(); }
-            foreach (var effect in FindObjectsOfType<Door>()) { effect.Reset(); }
-            foreach (var effect in FindObjectsOfType<KnifeSpawn>()) { effect.ResetKnife(); }
-            foreach (var effect in FindObjectsOfType<FXAnim>()) { effect.Reset(); }
-            foreach (var effect in FindObjectsOfType<FXOneWay>()) { effect.ResetFX(); }
+            foreach (var enemy in FindObjectsOfType<EnemyAI>()) { enemy.Respawn(); }
+            foreach (var door in FindObjectsOfType<Door>()) { door.Reset(); }
+            foreach (var knife in FindObjectsOfType<KnifeSpawn>()) { knife.ResetKnife(); }
+            foreach (var anim in FindObjectsOfType<FXAnim>()) { anim.Reset(); }
+            foreach (var oneWay in FindObjectsOfType<FXOneWay>()) { oneWay.ResetFX(); }
 
             LoadCheckpoint();
         }
