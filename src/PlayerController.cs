@@ -75,9 +75,9 @@ namespace GarnoLia.ThoseWhoCrawl
             {
                 // The player's look-speed setting blends between the minimum and maximum, assuming
                 // a 0-1 value.
-                var m_lookSpeed = Mathf.Lerp(m_lookSpeedMin, m_lookSpeedMax, m_manager.GetLookSpeed());
-                rotY += Input.GetAxis("LookX") * m_lookSpeed;
-                rotX += -Input.GetAxis("LookY") * m_lookSpeed;
+                var lookSpeed = Mathf.Lerp(m_lookSpeedMin, m_lookSpeedMax, m_manager.GetLookSpeed());
+                rotY += Input.GetAxis("LookX") * lookSpeed;
+                rotX += -Input.GetAxis("LookY") * lookSpeed;
                 // Pitch stays inside plus or minus m_lookClamp so the camera cannot flip over the
                 // vertical.
                 rotX = Mathf.Clamp(rotX, -m_lookClamp, m_lookClamp);
@@ -184,11 +184,11 @@ namespace GarnoLia.ThoseWhoCrawl
             m_midpoint = Vector3.Lerp(m_lHand.transform.position, m_rHand.transform.position, 0.5f);
 
             var knife = Input.GetButton("Knife");
-            var recticle = m_manager.GetReticleOffset();
+            var reticle = m_manager.GetReticleOffset();
             // The left hand aims at the reticle offset across the screen and the right hand at its
             // mirror, 1 - offset.
-            var lRay = Camera.main.ViewportPointToRay(new Vector3(recticle, 0.5f));
-            var rRay = Camera.main.ViewportPointToRay(new Vector3(1 - recticle, 0.5f));
+            var lRay = Camera.main.ViewportPointToRay(new Vector3(reticle, 0.5f));
+            var rRay = Camera.main.ViewportPointToRay(new Vector3(1 - reticle, 0.5f));
             // Reticle states are refreshed before the menu check, so they stay up to date even
             // with the camera disabled.
             m_manager.SetLRetState(GripAble(lRay));
@@ -248,7 +248,7 @@ namespace GarnoLia.ThoseWhoCrawl
                                 var enemy = grip.gameObject.GetComponentInParent<EnemyAI>();
                                 // Checked in this order: web, enemy, then the ending object, so a
                                 // collider carrying several takes the first.
-                                var fx2 = grip.gameObject.GetComponentInParent<FXEnding>();
+                                var ending = grip.gameObject.GetComponentInParent<FXEnding>();
                                 if (fx)
                                 {
                                     m_kniveDurability -= 0.5f;
@@ -263,7 +263,7 @@ namespace GarnoLia.ThoseWhoCrawl
                                     AppManager.Instance.GetAudio().PostEvent("Knife", this.m_lHand.gameObject);
                                     m_lHand.SetKnifeEnemy();
                                 }
-                                else if (fx2)
+                                else if (ending)
                                 {
                                     // Return at once, skipping the rest of this frame's input.
                                     AppManager.Instance.LoadOutro();
@@ -332,7 +332,7 @@ namespace GarnoLia.ThoseWhoCrawl
                             {
                                 var fx = grip.gameObject.GetComponent<FXWebCut>();
                                 var enemy = grip.gameObject.GetComponentInParent<EnemyAI>();
-                                var fx2 = grip.gameObject.GetComponentInParent<FXEnding>();
+                                var ending = grip.gameObject.GetComponentInParent<FXEnding>();
                                 if (fx)
                                 {
                                     m_kniveDurability -= 0.5f;
@@ -347,7 +347,7 @@ namespace GarnoLia.ThoseWhoCrawl
                                     AppManager.Instance.GetAudio().PostEvent("Knife", this.m_rHand.gameObject);
                                     m_rHand.SetKnifeEnemy();
                                 }
-                                else if (fx2)
+                                else if (ending)
                                 {
                                     AppManager.Instance.LoadOutro();
                                     return;
@@ -592,20 +592,20 @@ namespace GarnoLia.ThoseWhoCrawl
                 // A 0.2 m sphere cast from 1 m above the hit point down 1.5 m reaches 0.5 m below
                 // it, to find a ledge top near the wall.
                 var newray = new Ray(hit.point + Vector3.up, Vector3.down);
-                foreach (var hits in Physics.SphereCastAll(newray, 0.2f, 1.5f, m_handMask))
+                foreach (var ledgeHit in Physics.SphereCastAll(newray, 0.2f, 1.5f, m_handMask))
                 {
-                    if (hits.collider.tag == "Interactable")
+                    if (ledgeHit.collider.tag == "Interactable")
                         continue;
                     // SphereCastAll reports a zero point for colliders already overlapping at its
                     // start, so those hits are skipped.
-                    if (hits.point == Vector3.zero)
+                    if (ledgeHit.point == Vector3.zero)
                         continue;
-                    Debug.DrawLine(newray.origin, hits.point, Color.yellow, 3);
-                    if (Vector3.Angle(hits.normal, Vector3.up) < m_maxWallAngle)
+                    Debug.DrawLine(newray.origin, ledgeHit.point, Color.yellow, 3);
+                    if (Vector3.Angle(ledgeHit.normal, Vector3.up) < m_maxWallAngle)
                     {
-                        gripPoint = hits.point;
-                        gripNorm = hits.normal;
-                        grip = hits.collider;
+                        gripPoint = ledgeHit.point;
+                        gripNorm = ledgeHit.normal;
+                        grip = ledgeHit.collider;
                         return true;
                     }
                 }
