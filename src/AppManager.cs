@@ -69,12 +69,12 @@ namespace GarnoLia.ThoseWhoCrawl
             // through Instance.GetAudio().
             m_optionsManager = new OptionsManager(m_mainProfile.sharedProfile);
 
-            Fog temp;
+            Fog fog;
             // Forces fog on in the shared profile even if the asset was saved with it off.
-            if(m_mainProfile.sharedProfile.TryGet<Fog>(out temp))
+            if(m_mainProfile.sharedProfile.TryGet<Fog>(out fog))
             {
-                temp.active = true;
-                temp.enabled.value = true;
+                fog.active = true;
+                fog.enabled.value = true;
             }
 
             // m_zoom stays null when the profile has no Panini projection; SetZoom checks for
@@ -212,7 +212,7 @@ namespace GarnoLia.ThoseWhoCrawl
             m_loadedSubIndex = index;
             SceneManager.LoadSceneAsync(index + m_StartSubIndex, LoadSceneMode.Additive);
 
-            int tempCounter = 0;
+            int pipeIndex = 0;
 
             if (GetPlayer() && GetPlayer().loadingPipes != null)
             {
@@ -224,9 +224,9 @@ namespace GarnoLia.ThoseWhoCrawl
                     }
                     // Keeps only the pipe for this section and the next one active; null entries
                     // are skipped and do not count toward the index.
-                    bool b = (tempCounter == index) || (tempCounter == index + 1);
+                    bool b = (pipeIndex == index) || (pipeIndex == index + 1);
                     s.SetActive(b);
-                    tempCounter++;
+                    pipeIndex++;
                 }
             }
 

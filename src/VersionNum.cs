@@ -11,8 +11,8 @@ public class VersionNum : MonoBehaviour
     void Start()
     {
         // Shows the build's application version and logs it once when the scene starts.
-        string temp = Application.version;
-        m_versionText.text = temp;
-        Debug.Log(temp);
+        string version = Application.version;
+        m_versionText.text = version;
+        Debug.Log(version);
     }
 }
