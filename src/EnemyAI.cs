@@ -30,7 +30,7 @@ namespace GarnoLia.ThoseWhoCrawl
         [SerializeField] private float m_agroSuperSpeed = 2f;
         [SerializeField] private float m_agroSpeed = 2f;
         [SerializeField] private float m_idleSpeed = 1f;
-        [HeaderAttribute("AI")]
+        [Header("AI")]
         [SerializeField] private Transform m_root;
         [SerializeField] private ScreenEffectDat m_chaseDat;
         [SerializeField] private LayerMask m_worldMask;

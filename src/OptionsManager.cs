@@ -98,7 +98,7 @@ namespace GarnoLia.ThoseWhoCrawl
                 int v = PlayerPrefs.GetInt("SCREENEFFECT");
                 // Keeps a saved value from an edited pref inside 0..4 before casting it to the
                 // enum.
-                v = Mathf.Clamp(v, 0, 4);
+                v = Mathf.Clamp(v, (int)eEffectProfile.MIN, (int)eEffectProfile.MAX);
                 SetScreenEffect((eEffectProfile)v);                   
             }
             else
