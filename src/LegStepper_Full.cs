@@ -109,7 +109,7 @@ namespace GarnoLia.ThoseWhoCrawl
         /// <summary>
         /// Puts the leg back under its original parent; the root passed in stays where it is.
         /// </summary>
-        internal void DeInit(Transform transform)
+        internal void DeInit(Transform root)
         {
             Moving = false;
             if (originalParent != null) this.transform.SetParent(originalParent);

@@ -100,8 +100,7 @@ namespace GarnoLia.ThoseWhoCrawl
             {
                 if(PlayerPrefs.HasKey("CHECKPOINT"))
                 {
-                    int i = PlayerPrefs.GetInt("CHECKPOINT");
-                    SetCheckpoint(i);
+                    SetCheckpoint(PlayerPrefs.GetInt("CHECKPOINT"));
                     LoadCheckpoint();
                 }
                 else
