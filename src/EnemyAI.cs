@@ -287,9 +287,9 @@ namespace GarnoLia.ThoseWhoCrawl
                                 for (int i = 1; i < path.corners.Length; i++)
                                 {
                                     Debug.DrawLine(path.corners[i - 1], path.corners[i], Color.red, 3);
-                                    if (Physics.Linecast(path.corners[i - 1], path.corners[i], out RaycastHit hita, m_worldMask))
+                                    if (Physics.Linecast(path.corners[i - 1], path.corners[i], out RaycastHit blockHit, m_worldMask))
                                     {
-                                        var door = hita.transform.GetComponentInParent<Door>();
+                                        var door = blockHit.transform.GetComponentInParent<Door>();
                                         // Only a closed door within twice the attack distance
                                         // stops the chase. The agent is disabled so the creature
                                         // stands and pounds.
@@ -307,7 +307,7 @@ namespace GarnoLia.ThoseWhoCrawl
 
                                             return;
                                         }
-                                        else if (hita.transform.gameObject.layer == LayerMask.NameToLayer("Water"))
+                                        else if (blockHit.transform.gameObject.layer == LayerMask.NameToLayer("Water"))
                                         {
                                             m_timeinState = 0;
                                             Flee(m_hitDist);
@@ -318,10 +318,10 @@ namespace GarnoLia.ThoseWhoCrawl
                             }
                             else
                             {
-                                if (Physics.Linecast(m_body.position, m_player.GetPlayerBody().position, out RaycastHit hita, m_worldMask))
+                                if (Physics.Linecast(m_body.position, m_player.GetPlayerBody().position, out RaycastHit blockHit, m_worldMask))
                                 {
                                     Debug.DrawLine(m_body.position, m_player.GetPlayerBody().position, Color.red, 3);
-                                    var door = hita.transform.GetComponentInParent<Door>();
+                                    var door = blockHit.transform.GetComponentInParent<Door>();
                                     if (door != null && !door.open && Vector3.Distance(m_body.transform.position, door.transform.position) < m_attackDist * 2)
                                     {
                                         m_agent.enabled = false;
@@ -336,7 +336,7 @@ namespace GarnoLia.ThoseWhoCrawl
 
                                         return;
                                     }
-                                    else if (hita.transform.gameObject.layer == LayerMask.NameToLayer("Water"))
+                                    else if (blockHit.transform.gameObject.layer == LayerMask.NameToLayer("Water"))
                                     {
                                         m_timeinState = 0;
                                         Flee(m_hitDist);
@@ -346,7 +346,7 @@ namespace GarnoLia.ThoseWhoCrawl
                                     {
                                         // A wall, not a door or water, blocks sight beyond
                                         // m_superAgroDist, so count time toward giving up.
-                                        if (Vector3.Distance(m_body.position, m_player.GetPlayerBody().position) >= m_superAgroDist || hita.transform.gameObject.layer == LayerMask.NameToLayer("Water"))
+                                        if (Vector3.Distance(m_body.position, m_player.GetPlayerBody().position) >= m_superAgroDist || blockHit.transform.gameObject.layer == LayerMask.NameToLayer("Water"))
                                             m_seeTime += Time.deltaTime;
                                     }
 
